@@ -210,23 +210,24 @@ namespace KNmRpcohBD
         //Data = Datos Adicionales del Data set
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] ParamsWCF;
-
-            // A DBNull is sent as [""]. Any value other than DBNull is cast to object[], so a
-            // non-array value throws InvalidCastException, which is reported through the generic
-            // handler.
-            if (!(Data is DBNull))
-            {
-                ParamsWCF = (object[])Data;
-            }
-            else
-            {
-                ParamsWCF = new object[1];
-                ParamsWCF[0] = "";
-            }
+            // It is assigned inside the try, before the call that the retry repeats.
+            object[] ParamsWCF = null;
 
             try
             {
+                // A DBNull is sent as [""]. Any value other than DBNull is cast to object[], so a
+                // non-array value throws InvalidCastException, which is reported through the generic
+                // handler.
+                if (!(Data is DBNull))
+                {
+                    ParamsWCF = (object[])Data;
+                }
+                else
+                {
+                    ParamsWCF = new object[1];
+                    ParamsWCF[0] = "";
+                }
+
                 return com.AS_DataRequest(ProviderName, ParamsWCF);
             }
             catch (System.ServiceModel.FaultException e)

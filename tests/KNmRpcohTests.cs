@@ -128,6 +128,8 @@ namespace Tests
             Assert.Equal(3, server.AS_GetParams("Stock", ref ownerData));
             Assert.Equal(3, server.AS_DataRequest("Stock", DBNull.Value));
             Assert.Equal(2, server.AS_DataRequest("Stock", new object[] { "tornillo" }));
+            var e = Assert.Throws<COMException>(() => server.AS_DataRequest("Stock", 5));
+            Assert.StartsWith("System.InvalidCastException", e.Message);
             Assert.Equal("B2;tuerca", server.AS_RowRequest("Stock", "B2", 0, ref ownerData));
 
             object parameters = "";
