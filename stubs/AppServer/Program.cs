@@ -148,7 +148,7 @@ namespace AppServer
             CheckLogin();
             lock (Lock)
             {
-                Params = Rows(ProviderName).RemoveAll(row => row.Contains(CommandText ?? ""));
+                Params = Rows(ProviderName).RemoveAll(row => row.Contains(Text(CommandText)));
             }
         }
 
