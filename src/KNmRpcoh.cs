@@ -56,9 +56,8 @@ namespace KNmRpcohBD
             // unusable. Since the contract requires a session, the login must then be repeated on
             // the new channel.
             Set_Appserver(g_valueA, g_valueB);
-            // Only a result of 1 counts as failure. A transport error during relogin makes
-            // ProgramLogin return 0, so the retry that follows still runs and its own exception
-            // reaches the client unwrapped.
+            // A result of 1 counts as failure. A transport error during relogin also makes
+            // ProgramLogin return 1, so its message reaches the client as a COMException.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -406,13 +405,13 @@ namespace KNmRpcohBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception e)
             {

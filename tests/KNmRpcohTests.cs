@@ -75,6 +75,10 @@ namespace Tests
             Assert.Equal("admin", ((object[])dataOut)[0]);
 
             Assert.Throws<COMException>(() => server.ProgramLogin("admin", out dataOut, out error));
+
+            host.Close();
+            Assert.Equal(1, server.ProgramLogin(new object[] { "admin", "secreto" }, out dataOut, out error));
+            Assert.NotEqual("", error);
         }
 
         [Fact]
