@@ -660,6 +660,10 @@ namespace KNmRpcohBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IKNmRpcohWCF>(valueA, valueB).Channel;
         }                
         #endregion
