@@ -14,7 +14,7 @@ namespace KNmRpcohBD
         /// <summary>
         /// This must be called before any other member, since it creates the server channel.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
         int ProgramLogin(object p_data_in, out object p_data_out, out String p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -40,8 +40,8 @@ namespace KNmRpcohBD
         /// Endpoint arguments from the last Set_Appserver call. They are replayed on reconnect to
         /// build a fresh channel to the same server.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
               
         public KNmRpcoh() { }
 
@@ -55,7 +55,7 @@ namespace KNmRpcohBD
             // A new channel is needed because a channel that threw a CommunicationException is
             // unusable. Since the contract requires a session, the login must then be repeated on
             // the new channel.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A result of 1 counts as failure. A transport error during relogin also makes
             // ProgramLogin return 1, so its message reaches the client as a COMException.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -656,15 +656,15 @@ namespace KNmRpcohBD
         }
 
         //Invocaci n para configurar la ruta del wcf.
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IKNmRpcohWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmRpcohWCF>(host, port).Channel;
         }                
         #endregion
 

@@ -9,17 +9,14 @@ namespace KactusDiscovery
     public class ServiceWrapper<T>
     {
         /// <summary>
-        /// The channel to net.tcp://{valueA}:{valueB}/{name of T}. It is opened on its first call.
+        /// The channel to net.tcp://{host}:{port}/{name of T}. It is opened on its first call.
         /// </summary>
         public T Channel { get; private set; }
 
-        /// <summary>
-        /// valueA is the server's host and valueB its port.
-        /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var binding = new NetTcpBinding(SecurityMode.None);
-            var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            var address = new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name);
             Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
     }
