@@ -161,7 +161,7 @@ namespace KNmRpcohBD
 
             // The WCF contract takes object[]. An array is passed through as is, and any other
             // single value becomes a one-element array. For example, 5 is sent as [5].
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 ParamsWCF = (object[])Params;
             }
@@ -561,8 +561,7 @@ namespace KNmRpcohBD
             try
             {
                 object[] ParamIN = (object[])pDataIN;
-                int Result = com.GenerarRMT(ParamIN);
-                return Result;                  
+                return com.GenerarRMT(ParamIN);
             }
             catch (System.ServiceModel.FaultException e)
             {
