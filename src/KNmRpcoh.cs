@@ -366,7 +366,7 @@ namespace KNmRpcohBD
 
         #endregion
 
-        #region IKNmRpcohWCF
+        #region IAppServerFacade Members
         
         /// <summary>
         ///Invocaci n de la operaci n ProgramLogin de WCF.
