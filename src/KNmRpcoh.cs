@@ -66,13 +66,13 @@ namespace KNmRpcohBD
 
         #region IAppServer Members
 
-        //Invocaci n de la operaci n ASApplyUpdates de WCF
+        //Invocación de la operación ASApplyUpdates de WCF
         //Params
         //ProviderName = Dataset Emisor
         //Delta = Lista de registros nuevos y viejos
-        //MaxErrors = N mero m ximo de errores que puede reportar el DataSnap
+        //MaxErrors = Número máximo de errores que puede reportar el DataSnap
         //ErrorCount = N mero total de errores devueltos
-        //OwnerData = Datos de  Usuarios Incluidos en la versi n INI y las conexiones de la Aplicaci n
+        //OwnerData = Datos de  Usuarios Incluidos en la versión INI y las conexiones de la Aplicación
         public object AS_ApplyUpdates(String ProviderName, object Delta, Int32 MaxErrors, out Int32 ErrorCount, ref object OwnerData)
         {
             // Pattern used by the retrying methods. FaultException is caught first because it
@@ -132,16 +132,16 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n ASGetRecords de WCF
+        //Invocación de la operación ASGetRecords de WCF
         //Retorna el Data Set Solicitado
         //Params
         //ProviderName = Dataset Emisor
-        //Count = N mero m ximo de registros que interviene en el Get
-        //RecsOut = N mero m ximo de registros que devuelve el Data Set al DataSnap
+        //Count = Número máximo de registros que interviene en el Get
+        //RecsOut = Número máximo de registros que devuelve el Data Set al DataSnap
         //Options = Opciones adicionales de cada cliente
         //CommandText = Parametros adicionales en forma de cadena
         //Params = Parametros adicionales devueltos por CommandText
-        //OwnerData = Datos de  Usuarios Incluidos en la versi n INI y las conexiones de la Aplicaci n
+        //OwnerData = Datos de  Usuarios Incluidos en la versión INI y las conexiones de la Aplicación
         public object AS_GetRecords(String ProviderName, Int32 Count, out Int32 RecsOut, Int32 Options, String CommandText, ref object Params, ref object OwnerData)
         {
             // The proxy is handed an empty string instead of null for CommandText.
@@ -203,7 +203,7 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n ASDataRequest de WCF
+        //Invocación de la operación ASDataRequest de WCF
         //Params
         //ProviderName = Dataset Emisor
         //Data = Datos Adicionales del Data set
@@ -248,7 +248,7 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n ASGetProviderNames de WCF
+        //Invocación de la operación ASGetProviderNames de WCF
         public object AS_GetProviderNames()
         {
             try
@@ -274,10 +274,10 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n ASGetParams de WCF
+        //Invocación de la operación ASGetParams de WCF
         //Params
         //ProviderName = Dataset Emisor
-        //OwnerData = Datos de  Usuarios Incluidos en la versi n INI y las conexiones de la Aplicaci n
+        //OwnerData = Datos de  Usuarios Incluidos en la versión INI y las conexiones de la Aplicación
         public object AS_GetParams(String ProviderName, ref object OwnerData)
         {
             try
@@ -303,12 +303,12 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n ASRowRequest de WCF
+        //Invocación de la operación ASRowRequest de WCF
         //Params
         //ProviderName = Dataset Emisor
         //Row = Datos de las tablas
         //RequestType = Solicitud de Enumerador de Tipo Objeto
-        //OwnerData = Datos de  Usuarios Incluidos en la versi n INI y las conexiones de la Aplicaci n
+        //OwnerData = Datos de  Usuarios Incluidos en la versión INI y las conexiones de la Aplicación
         public object AS_RowRequest(String ProviderName, object Row, Int32 RequestType, ref object OwnerData)
         {
             try
@@ -334,12 +334,12 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n ASExecute de WCF.
+        //Invocación de la operación ASExecute de WCF.
         //Params
         //ProviderName = Dataset Emisor
         //CommandText = Datos Adicionales texto
         //Params = Datos Adicionales
-        //OwnerData = Datos de  Usuarios Incluidos en la versi n INI y las conexiones de la Aplicaci n
+        //OwnerData = Datos de  Usuarios Incluidos en la versión INI y las conexiones de la Aplicación
         public void AS_Execute(String ProviderName, String CommandText, ref object Params, ref object OwnerData)
         {
             try
@@ -369,9 +369,9 @@ namespace KNmRpcohBD
         #region IAppServerFacade Members
         
         /// <summary>
-        ///Invocaci n de la operaci n ProgramLogin de WCF.
+        ///Invocación de la operación ProgramLogin de WCF.
         ///Op  Exitosa Retorna 0
-        ///Error Operaci n Retorna 1
+        ///Error Operación Retorna 1
         ///p_data_in = Es la variable de entrada
         ///p_data_out = Es la variables de salida
         ///p_txtError = Es la variable que se captura el mensaje de error
@@ -420,7 +420,7 @@ namespace KNmRpcohBD
         }
 
         /// <summary>
-        ///Invocaci n de la operaci n Generic de WCF.
+        ///Invocación de la operación Generic de WCF.
         /// </summary>  
         /// <params>
         /// pDataIN  Object
@@ -466,7 +466,7 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n BuscarFechaServidor de WCF
+        //Invocación de la operación BuscarFechaServidor de WCF
         //Retorna la fecha del servidor.
         public DateTime BuscarFechaServidor()
         {
@@ -492,7 +492,7 @@ namespace KNmRpcohBD
             }
         }
         
-        //Invocaci n de la operaci n ActualizarSalidas de WCF.
+        //Invocación de la operación ActualizarSalidas de WCF.
         //Params
         //pStCodProg = Codigo Programa.
         public void ActualizarSalidas(string pStCodProg)
@@ -519,7 +519,7 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n BuscarPathProgramaArreglo de WCF.
+        //Invocación de la operación BuscarPathProgramaArreglo de WCF.
         //Params
         //pArrPrograma = Referencia Programa.
         //pStParams = Parametros Adicionales
@@ -553,7 +553,7 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n GenerarRMT de WCF.
+        //Invocación de la operación GenerarRMT de WCF.
         //Params
         //pDataIN = Datos Adicionales.
         public int GenerarRMT(object pDataIN)
@@ -581,7 +581,7 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n AsignaEmpresa de WCF.
+        //Invocación de la operación AsignaEmpresa de WCF.
         //Params
         //pDataIN = Datos Adicionales.
         public void AsignaEmpresa(object pDataIN)
@@ -609,11 +609,11 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n de la operaci n EjecutarSQL de WCF.
+        //Invocación de la operación EjecutarSQL de WCF.
         //Params
         //pDataIN = Datos Adicionales.
         //pDataOUT = Datos de Salida.
-        //pStError = Descripci n del error.
+        //pStError = Descripción del error.
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out String pStError)
         {            
             try
@@ -654,7 +654,7 @@ namespace KNmRpcohBD
             }
         }
 
-        //Invocaci n para configurar la ruta del wcf.
+        //Invocación para configurar la ruta del wcf.
         public void Set_Appserver(string host, string port)
         {
             g_host = host;
